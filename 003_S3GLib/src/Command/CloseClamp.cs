@@ -1,0 +1,21 @@
+using S3GLib.Drivers;
+
+namespace S3GLib.Command
+{
+    public class CloseClamp : DriverCommand
+    {
+        private int clampIndex;
+
+        public CloseClamp(int clampIndex)
+        {
+            this.clampIndex = clampIndex;
+        }
+
+        /// <summary>
+        /// The clamp index is kept, but running this calls nothing on the driver.
+        /// </summary>
+        public override void run(Driver driver)
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using S3GLib.Drivers;
+using S3GLib.Enum;
+
+namespace S3GLib.Command
+{
+    public class DisableAxes : DriverCommand
+    {
+        List<AxisId> axes;
+
+        /// <summary>
+        /// Keeps a reference to the caller's list, so later changes to that list apply when this
+        /// command runs.
+        /// </summary>
+        public DisableAxes(List<AxisId> axes)
+        {
+            this.axes = axes;
+        }
+
+        public override void run(Driver driver)
+        {
+            driver.disableAxes(axes);
+        }
+    }
+}

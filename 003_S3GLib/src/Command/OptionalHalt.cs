@@ -1,0 +1,23 @@
+using S3GLib.Drivers;
+using S3GLib.Except;
+
+namespace S3GLib.Command
+{
+    public class OptionalHalt : DriverCommand
+    {
+        private string _message;
+
+        public OptionalHalt(string message)
+        {
+            _message = message;
+        }
+
+        /// <summary>
+        /// Never returns normally; the halt is signalled as a StopException of type OPTIONAL_HALT.
+        /// </summary>
+        public override void run(Driver driver)
+        {
+            throw new StopException(_message, StopException.StopType.OPTIONAL_HALT);
+        }
+    }
+}
