@@ -1,0 +1,9 @@
+namespace S3GLib.Drivers
+{
+    /// <summary>
+    /// An error a driver reports through getError.
+    /// </summary>
+    public class DriverError
+    {
+    }
+}
