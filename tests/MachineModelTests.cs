@@ -18,6 +18,7 @@ namespace Tests
             "</geometry>" +
             "<tools>" +
             "<tool name=\"Extruder\" index=\"0\" type=\"extruder\" motor=\"true\" motor_steps=\"3200\" stepper_axis=\"a\" heater=\"true\" default_rpm=\"2\"/>" +
+            "<tool name=\"Second\" index=\"1\" type=\"extruder\" motor=\"true\" stepper_axis=\"b\" heater=\"true\" heatedplatform=\"true\"/>" +
             "</tools>" +
             "</machine>";
 
@@ -53,7 +54,7 @@ namespace Tests
             Assert.Same(tool, model.GetCurrentTool());
 
             Assert.Equal("Build Volume: 230 x 150 x 160 mm\r\n", model.GetVolumeInfo());
-            Assert.Equal("Tool Axis A is Extruder, with motor, heater, \r\n", model.GetToolInfo());
+            Assert.Equal("Tool Axis A is Extruder, with motor, heater, \r\nTool Axis B is Second, with motor, heater, hasHeatedPlatform.\r\n", model.GetToolInfo());
             Assert.StartsWith("Axis X: Length = 230mm, max feedrate = 12000 mm/min, homing feedrate = 2400 mm/min, scale = 88.5 steps/mm, endstop = max\r\nAxis Y:", model.GetAxisInfo());
         }
 

@@ -28,7 +28,8 @@ namespace S3GLib.Machine
         private MachineType machineType;
         protected Dictionary<int, ToolModel> tools = new Dictionary<int, ToolModel>();
         /// <summary>
-        /// Only LoadDefaut sets this, so it stays 0 after loadXML.
+        /// LoadDefaut sets this to the default tool and selectTool changes it; loadXML leaves it as
+        /// it was.
         /// </summary>
         protected int mCurrentTool = 0;
         private Point5d timeOut;
@@ -450,6 +451,7 @@ namespace S3GLib.Machine
 
         public void selectTool(int index)
         {
+            mCurrentTool = index;
         }
 
         public int CurrentTool
