@@ -33,5 +33,13 @@ namespace Tests
             Assert.True(copy.equals(ready));
             Assert.False(copy.equals(new MachineState(MachineState.State.ERROR)));
         }
+
+        [Fact]
+        public void ProgressTextShowsCountsElapsedAndRemainingTime()
+        {
+            MachineProgressEvent progress = new MachineProgressEvent(3725, 7200, 12, 340);
+
+            Assert.Equal("Commands:      12 /     340     |          |     Elapsed time: 1:02:05     |     Time remaining: 0:57:55", progress.toString());
+        }
     }
 }

@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using S3GLib.Command;
 using S3GLib.Drivers;
 using S3GLib.Except;
 using S3GLib.GCode;
+using S3GLib.Point;
 using Xunit;
 
 namespace Tests
@@ -88,6 +90,59 @@ namespace Tests
             driver.executeGCodeLine("G1 X1 Y-2");
             Assert.Equal(25.4, driver.getPosition().x(), 6);
             Assert.Equal(-50.8, driver.getPosition().y(), 6);
+        }
+
+        [Fact]
+        public void ArcsQueueTheirOwnPointsOnTheCircleToTheTarget()
+        {
+            foreach (string arc in new[] { "G2 X0 Y-10 I-10 J0", "G3 X0 Y10 I-10" })
+            {
+                TestSupport.Run(parser, driver, "G90", "G92 X10 Y0 Z0");
+                Queue<DriverCommand> commands = new Queue<DriverCommand>();
+                parser.parse(arc, commands);
+                List<Point5d> points = new List<Point5d>();
+                foreach (DriverCommand command in commands)
+                {
+                    command.run(driver);
+                    points.Add(driver.getPosition());
+                }
+
+                // A quarter circle of radius 10 mm is drawn in 16 chords of at most 1 mm.
+                Assert.Equal(16, points.Count);
+                foreach (Point5d point in points)
+                {
+                    Assert.Equal(10, Math.Sqrt(point.x() * point.x() + point.y() * point.y()), 6);
+                    // G2 turns clockwise from (10, 0), below the X axis; G3 above it.
+                    Assert.True(arc.StartsWith("G2") ? point.y() < 0 : point.y() > 0, arc);
+                }
+                // Each point is its own: the first is one chord along, the last is the target.
+                Assert.Equal(10 * Math.Cos(Math.PI / 32), points[0].x(), 6);
+                Assert.Equal(0, points[15].x(), 6);
+                Assert.Equal(arc.StartsWith("G2") ? -10 : 10, points[15].y(), 6);
+            }
+        }
+
+        [Fact]
+        public void OffsetShiftsAbsoluteTargetsAndG92ButNotRelativeSteps()
+        {
+            TestSupport.Run(parser, driver, "G10 P1 X5 Y5", "G54", "G90", "G1 X0 Y0");
+            Assert.Equal(5, driver.getPosition().x());
+
+            TestSupport.Run(parser, driver, "G91", "G1 X1 Y2");
+            Assert.Equal(6, driver.getPosition().x());
+            Assert.Equal(7, driver.getPosition().y());
+
+            TestSupport.Run(parser, driver, "G92 X0");
+            Assert.Equal(5, driver.getPosition().x());
+        }
+
+        [Fact]
+        public void BuildPercentZeroStartsTheBuildUnderTheQuotedName()
+        {
+            string log = TestSupport.CaptureConsole(() => TestSupport.Run(parser, driver, "M73 P0 (start 'Bracket v2')", "M73 P100"));
+
+            Assert.Contains("Display: build Bracket v2 started", log);
+            Assert.Contains("Display: build Bracket v2 ended (0)", log);
         }
     }
 }

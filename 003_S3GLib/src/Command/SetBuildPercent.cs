@@ -17,6 +17,8 @@ namespace S3GLib.Command
             this.comment = comment;
             Regex regex = new Regex(@"'.*'");
             Match m = regex.Match(comment, 0);
+            // A quoted name in the comment, without its quotes, is the build's name.
+            if (m.Success) printName = m.Value.Substring(1, m.Value.Length - 2);
         }
 
         public override void run(Driver driver)

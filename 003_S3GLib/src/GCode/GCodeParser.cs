@@ -87,7 +87,7 @@ namespace S3GLib.GCode
             // curveSection. For example, a quarter circle of radius 10 mm gives a sweep of 1.571
             // and an arc length of 15.71, so it uses 16 steps at 1 mm.
             int steps = (int)Math.Ceiling(Math.Max(sweep * 2.4, arcLength / curveSection));
-            // newPoint is reused and mutated on each pass; every queued point receives it.
+            // newPoint is reused on each pass; each queued point gets its own copy.
             Point5d newPoint = new Point5d(current);
             double startZ = current.z();
             for (int s = 1; s <= steps; s++)
@@ -99,7 +99,7 @@ namespace S3GLib.GCode
                 // Z is interpolated by s, not by step, so it rises evenly from start to end in
                 // both directions.
                 newPoint.setZ(startZ + (endpoint.z() - startZ) * s / steps);
-                points.Enqueue(new QueuePoint(newPoint, 0));
+                points.Enqueue(new QueuePoint(new Point5d(newPoint), 0));
             }
             return points;
         }
@@ -571,8 +571,8 @@ namespace S3GLib.GCode
             double a = 0; double b = 0; double e = 0;
 
             // Only these codes build a target point. p stays null for all other codes, which is
-            // why G0 and G1 must be among them.
-            if (code == "G0" || code == "G1" || code == "G92")
+            // why the moves and arcs must be among them.
+            if (code == "G0" || code == "G1" || code == "G2" || code == "G3" || code == "G92")
             {
                 t = System.DateTime.Now.Ticks;
 
@@ -594,14 +594,17 @@ namespace S3GLib.GCode
                 f2 += u - t;
                 t = u;
 
-                // The offset is added in relative mode as well, so with a nonzero offset every
-                // relative X, Y or Z step is shifted by that offset. A and B are never offset.
-                x += currentOffset.x;
-                if (currentOffset.x != 0)
-                    System.Console.Out.Write("");
+                // The offset shifts absolute targets and G92 positions only; a relative X, Y or Z
+                // step is taken as given. A and B are never offset.
+                if (absoluteMode || code == "G92")
+                {
+                    x += currentOffset.x;
+                    if (currentOffset.x != 0)
+                        System.Console.Out.Write("");
 
-                y += currentOffset.y;
-                z += currentOffset.z;
+                    y += currentOffset.y;
+                    z += currentOffset.z;
+                }
                 u = System.DateTime.Now.Ticks;
                 f3 += u - t;
                 t = u;
@@ -735,12 +738,15 @@ namespace S3GLib.GCode
                     else commands.Enqueue(new QueuePoint(p, 0));
                     break;
                 #endregion
-                #region G2
+                #region G2, G3
                 case "G2":
-                    break;
-                #endregion
-                #region G3
                 case "G3":
+                    // I and J give the centre as offsets from the current position; G2 runs clockwise.
+                    Point5d center = driver.getCurrentPosition(false);
+                    center.setX(center.x() + convertToMM(gcode.getCodeValue('I'), units));
+                    center.setY(center.y() + convertToMM(gcode.getCodeValue('J'), units));
+                    foreach (DriverCommand point in drawArc(center, p, code == "G2"))
+                        commands.Enqueue(point);
                     break;
                 #endregion
                 #region G4

@@ -10,8 +10,8 @@ namespace S3GLib.GCode
     public class GCodeSource : IEnumerable<String>, IEnumerator<String>
     {
         /// <summary>
-        /// The cursor starts at 0, but MoveNext increments before checking, so a foreach skips line
-        /// 0 unless Current is read before the first MoveNext.
+        /// The cursor starts on line 0, which Current reads, and MoveNext steps to the next line. A
+        /// foreach runs over the lines on an enumerator of its own and leaves the cursor alone.
         /// </summary>
         private int index = 0;
         private List<String> asList = new List<String>();
@@ -28,7 +28,7 @@ namespace S3GLib.GCode
 
         public IEnumerator<String> GetEnumerator()
         {
-            return this;
+            return asList.GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -88,8 +88,7 @@ namespace S3GLib.GCode
 
         public void Insert(List<String> list, int pos)
         {
-            // Inserts at the current cursor, not at pos.
-            this.asList.InsertRange(this.index, list);
+            this.asList.InsertRange(pos, list);
         }
 
 

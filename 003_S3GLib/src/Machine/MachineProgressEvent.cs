@@ -48,9 +48,18 @@ namespace S3GLib.Machine
             // 340".
             sb.Append(string.Format("{0,7} / {1,7}", lines, totalLines));
             sb.Append("     |     ");
-            sb.Append("     |     Elapsed time: ");
-            sb.Append("     |     Time remaining: ");
+            sb.Append("     |     Elapsed time: " + formatTime(elapsed));
+            sb.Append("     |     Time remaining: " + formatTime(estimated - elapsed));
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Seconds as h:mm:ss, for example 3725 as "1:02:05".
+        /// </summary>
+        private static string formatTime(double seconds)
+        {
+            TimeSpan time = TimeSpan.FromSeconds(seconds);
+            return (int)time.TotalHours + time.ToString(@"\:mm\:ss");
         }
     }
 }

@@ -394,7 +394,7 @@ namespace S3GLib.Machine
         }
         public string getMotorStepperAxisName()
         {
-            return "";
+            return motorStepperAxis.ToString();
         }
         public AxisId MotorStepperAxis
         {
