@@ -269,10 +269,10 @@ namespace CheckUpdate
                     Process process = new Process();
                     process.StartInfo.UseShellExecute = true;
 
-                    process.StartInfo.FileName = wrapQuotes(EXEname);
+                    process.StartInfo.FileName = EXEname;
                     process.StartInfo.Arguments = QuoteArgument(downurl) + " " + MainProgramName + " " + MainProgramPath + " " + Lang + " " + pr;
                     process.StartInfo.CreateNoWindow = true;
-                    process.StartInfo.WorkingDirectory = wrapQuotes(path);
+                    process.StartInfo.WorkingDirectory = Path.GetFullPath(path);
                     if(!IsAdmin())process.StartInfo.Verb = "runas";
                     process.Start();
 
