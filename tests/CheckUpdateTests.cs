@@ -73,6 +73,8 @@ namespace Tests
             Assert.Equal(MyCheckUpdate.ckend.no, Check(check, "2.0", "AutoUp", url));
             Assert.False(check.RunUp(Path.Combine(stubs, "updater")));
             Assert.Equal(MyCheckUpdate.ckend.end, Check(check, "0.9", "AutoUp", url));
+            // A third call to the same server in this process still gets its answer.
+            Assert.Equal(MyCheckUpdate.ckend.yes, Check(new MyCheckUpdate(), "1.0", "AutoUp", url));
 
             // A process with the updater's name is already running.
             string sleeper = Path.Combine(temp, "upsleeper");

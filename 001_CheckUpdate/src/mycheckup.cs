@@ -353,6 +353,7 @@ namespace CheckUpdate
                 instream = response.GetResponseStream();
                 sr = new StreamReader(instream, encoding);
                 postresult = sr.ReadToEnd();
+                response.Close();
             }
             catch (WebException e)
             {

@@ -24,7 +24,6 @@ namespace S3GLib.Drivers
         private XmlNode xml;
         private GCodeParser parser;
         private bool initialized;
-        private bool paused;
         private bool stopped;
         private int buildToFileVersion;
 
@@ -41,14 +40,7 @@ namespace S3GLib.Drivers
         private double chamberTemperature;
         private double chamberTargetTemperature;
 
-        private bool accelerationOn;
-        private double pauseZPosition;
-        private double x3gVersion;
-        private string buildingFileName;
-        private Color ledColor;
-        private int beepFrequencyHz;
         private bool pStop;
-        private int buildPercent;
         private string buildName;
 
         /// <summary>
@@ -185,13 +177,11 @@ namespace S3GLib.Drivers
 
         public void setAccelerationToggle(bool on)
         {
-            accelerationOn = on;
             Base.logger.info("Acceleration " + (on ? "on" : "off"));
         }
 
         public void pauseAtZPos(double zpos)
         {
-            pauseZPosition = zpos;
             Base.logger.info("Pause at Z " + zpos);
         }
 
@@ -295,22 +285,28 @@ namespace S3GLib.Drivers
 
         public void setLedStrip(Color color, int effectId)
         {
-            ledColor = color;
             Base.logger.info("LED strip " + color.Name + ", effect " + effectId);
         }
 
         public void sendBeep(int frequencyHz, int durationMs, int effect)
         {
-            beepFrequencyHz = frequencyHz;
             Base.logger.info("Beep " + frequencyHz + " Hz for " + durationMs + " ms, effect " + effect);
         }
 
-        public void pause() { paused = true; }
-        public void unpause() { paused = false; }
+        public void pause()
+        {
+            Base.logger.info("Pause");
+        }
+
+        public void unpause()
+        {
+            Base.logger.info("Resume");
+        }
+
         public void stop(bool abort) { stopped = true; }
         public bool hasSoftStop() { return true; }
         public bool hasEmergencyStop() { return true; }
-        public void reset() { stopped = paused = false; }
+        public void reset() { stopped = false; }
         public bool heartbeat() { return !stopped; }
 
         public void setPStop(bool enable)
@@ -323,13 +319,11 @@ namespace S3GLib.Drivers
 
         public void x3GVersion(double machineName)
         {
-            x3gVersion = machineName;
             Base.logger.info("X3G version for machine " + machineName);
         }
 
         public void setBuildingFileName(string fileName)
         {
-            buildingFileName = fileName;
             Base.logger.info("Building file " + fileName);
         }
 
@@ -350,7 +344,6 @@ namespace S3GLib.Drivers
 
         public void updateBuildPercent(int percentDone)
         {
-            buildPercent = percentDone;
             Base.logger.info("Display: build " + percentDone + "% done");
         }
 
