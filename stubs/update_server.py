@@ -4,15 +4,15 @@
 Usage: update_server.py PORT LATEST_VERSION DOWNLOAD_URL [RETIRED_VERSION ...]
 
 Listens on 127.0.0.1 at PORT (0 takes a free port) and prints "listening on PORT" once it does.
-A POST carries the form body update=<base64 of oldversion|cmac|exeName|mainName>; the client sends
-the base64 without URL escaping, so a '+' stays a '+'. The answer, in base64, is "true|<download url>"
-when the posted version is older than the latest, "GoodBye|" when it is a retired one, and "false|"
-otherwise.
+A POST carries the form field update=<base64 of oldversion|cmac|exeName|mainName>, URL-encoded as
+form fields are. The answer, in base64, is "true|<download url>" when the posted version is older
+than the latest, "GoodBye|" when it is a retired one, and "false|" otherwise.
 """
 import base64
 import re
 import sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
+from urllib.parse import parse_qs
 
 
 def version(text):
@@ -22,7 +22,7 @@ def version(text):
 class UpdateHandler(BaseHTTPRequestHandler):
     def do_POST(self):
         body = self.rfile.read(int(self.headers.get('Content-Length', 0))).decode('ascii')
-        posted = base64.b64decode(body.partition('update=')[2]).decode('ascii')
+        posted = base64.b64decode(parse_qs(body)['update'][0]).decode('ascii')
         old_version = posted.split('|')[0]
         if old_version in self.server.retired:
             answer = 'GoodBye|'

@@ -47,7 +47,8 @@ namespace Tests
 
         private MyCheckUpdate.ckend Check(MyCheckUpdate check, string version, string exeName, string at)
         {
-            return check.CheckUp(version, "00-1A-2B-3C-4D-5E", exeName, "Host.exe", "/opt/host", "en", at);
+            // The short name's base64 holds a '+', and the path a space.
+            return check.CheckUp(version, "00-1A-2B-3C-4D-5E", exeName, "MYAPP~1.EXE", "/opt/my app", "en", at);
         }
 
         [Fact]
@@ -63,11 +64,11 @@ namespace Tests
             for (int i = 0; i < 100 && !File.Exists(argsFile); i++) Thread.Sleep(100);
             Thread.Sleep(200);
             string[] args = File.ReadAllLines(argsFile);
-            Assert.Equal(new[] { "http://127.0.0.1/AutoUpdate.zip", "Host.exe", "/opt/host", "en", System.Windows.Forms.Application.StartupPath }, args);
+            Assert.Equal(new[] { "http://127.0.0.1/AutoUpdate.zip", "MYAPP~1.EXE", "/opt/my app", "en", System.Windows.Forms.Application.StartupPath }, args);
         }
 
         [Fact]
-        public void CheckUpAnswersNoEndIngAndNoWhenNothingListens()
+        public void CheckUpAnswersNoEndIngAndNoWhenNothingListensOrTheAnswerIsNotBase64()
         {
             MyCheckUpdate check = new MyCheckUpdate();
             Assert.Equal(MyCheckUpdate.ckend.no, Check(check, "2.0", "AutoUp", url));
@@ -96,6 +97,22 @@ namespace Tests
             unused.Stop();
             Assert.Equal(MyCheckUpdate.ckend.no, Check(check, "1.0", "AutoUp", "http://127.0.0.1:" + port + "/"));
             Assert.Contains("Source : ", File.ReadAllText(Path.Combine(temp, "mjuplogs.txt")));
+
+            // A server that answers with a page that is not base64, and a success status.
+            using (HttpListener page = new HttpListener())
+            {
+                page.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                page.Start();
+                page.BeginGetContext(result =>
+                {
+                    HttpListenerContext context = page.EndGetContext(result);
+                    new StreamReader(context.Request.InputStream).ReadToEnd();
+                    byte[] body = System.Text.Encoding.ASCII.GetBytes("<html>Service busy</html>");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }, null);
+                Assert.Equal(MyCheckUpdate.ckend.no, Check(check, "1.0", "AutoUp", "http://127.0.0.1:" + port + "/"));
+            }
         }
 
         [Fact]

@@ -219,9 +219,17 @@ namespace CheckUpdate
                 string urlAndData = myencode.base64_encode(oldversion + "|" + cmac + "|" + EXEname + "|" + mainName);
 
                 //网络结果
-                string result = PostTo("update=" + urlAndData, url);
+                string result = PostTo("update=" + Uri.EscapeDataString(urlAndData), url);
 
-                result = myencode.base64_decode(result);
+                try
+                {
+                    result = myencode.base64_decode(result);
+                }
+                catch (FormatException)
+                {
+                    //an answer that is not base64 counts as none
+                    result = null;
+                }
 
                 if (result == null) myckend = ckend.no;
                 else if (result.Contains("|")) //没连上返回null或空值
@@ -270,7 +278,7 @@ namespace CheckUpdate
                     process.StartInfo.UseShellExecute = true;
 
                     process.StartInfo.FileName = EXEname;
-                    process.StartInfo.Arguments = QuoteArgument(downurl) + " " + MainProgramName + " " + MainProgramPath + " " + Lang + " " + pr;
+                    process.StartInfo.Arguments = QuoteArgument(downurl) + " " + QuoteArgument(MainProgramName) + " " + QuoteArgument(MainProgramPath) + " " + Lang + " " + pr;
                     process.StartInfo.CreateNoWindow = true;
                     process.StartInfo.WorkingDirectory = Path.GetFullPath(path);
                     if(!IsAdmin())process.StartInfo.Verb = "runas";
