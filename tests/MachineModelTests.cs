@@ -80,6 +80,34 @@ namespace Tests
         }
 
         [Fact]
+        public void LoadXmlReadsEachOptionalAxisAttributeOnItsOwnAndListsToolsWithGaps()
+        {
+            string xml = "<machine><name>Norrirel Gaps</name><geometry>" +
+                "<axis id=\"x\" length=\"230.5\" maxfeedrate=\"5000\" stepspermm=\"80\" endstops=\"max\"/>" +
+                "<axis id=\"y\" length=\"150\" maxfeedrate=\"5000\" scale=\"90\" endstops=\"max\"/>" +
+                "<axis id=\"z\" length=\"160\" maxfeedrate=\"1000\" stepspermm=\"400\"/>" +
+                "<axis id=\"a\" maxfeedrate=\"1600\" stepspermm=\"96\" endstops=\"none\"/>" +
+                "</geometry><tools>" +
+                "<tool name=\"Left\" index=\"1\" type=\"extruder\"/>" +
+                "<tool name=\"Right\" index=\"2\" type=\"extruder\"/>" +
+                "</tools></machine>";
+            MachineModel model = null;
+            string log = TestSupport.CaptureConsole(() => model = Load(xml));
+
+            // An axis with no endstops attribute still gets its limits.
+            Assert.DoesNotContain("Unrecognized", log);
+            Assert.Equal(160, model.getAxisLengths().z());
+            // scale stands in for a missing stepspermm.
+            Assert.Equal(90, model.getStepsPerMM().y());
+            // A tool axis with no length keeps its feedrate, and homes at it.
+            Assert.Equal(1600, model.getMaximumFeedrates().a());
+            Assert.Equal(1600, model.getHomingFeedrates().a());
+            // A fractional length gives the build volume its whole mm.
+            Assert.Equal("Build Volume: 230 x 150 x 160 mm\r\n", model.GetVolumeInfo());
+            Assert.Equal(new[] { "Left", "Right" }, model.getTools().ConvertAll(tool => tool.Name));
+        }
+
+        [Fact]
         public void NewModelHasTheDefaultMachine()
         {
             MachineModel model = new MachineModel();

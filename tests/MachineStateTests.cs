@@ -39,7 +39,7 @@ namespace Tests
         {
             MachineProgressEvent progress = new MachineProgressEvent(3725, 7200, 12, 340);
 
-            Assert.Equal("Commands:      12 /     340     |          |     Elapsed time: 1:02:05     |     Time remaining: 0:57:55", progress.toString());
+            Assert.Equal("Commands:      12 /     340     |     Elapsed time: 1:02:05     |     Time remaining: 0:57:55", progress.toString());
         }
     }
 }

@@ -142,6 +142,7 @@ namespace S3GLib.GCode
             catch (Exception re)
             {
                 System.Windows.Forms.MessageBox.Show(re.ToString(), "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                return false;
             }
             return true;
         }

@@ -57,7 +57,7 @@ namespace S3GLib.Machine
         }
 
         /// <summary>
-        /// parseAxes and parseTools clear the default axes, endstops and tools before refilling
+        /// parseAxes and parseTools clear the axes, tool axes, endstops and tools before refilling
         /// them. The per-axis limits and the build volume are only overwritten for axes the
         /// descriptor lists. Unlisted axes keep their default values.
         /// </summary>
@@ -153,6 +153,7 @@ namespace S3GLib.Machine
             // descriptor. maximum, the feedrates, stepsPerMM and timeOut are not reset, so axes
             // missing from the descriptor keep their default values.
             axes.Clear();
+            toolaxes.Clear();
             endstops.Clear();
             mAxisInfo = "";
             foreach (XmlNode node in xml)
@@ -193,11 +194,15 @@ namespace S3GLib.Machine
                                 double DefaultTimeout = 20;             //s
                                 double timeout = 0;                     //s
 
-                                // Both values share one try. If length is missing or unparsable,
-                                // maxfeedrate is never read and both stay 0.
+                                // A missing or unparsable length or maxfeedrate stays 0.
                                 try
                                 {
                                     length = Convert.ToDouble(xmlNode.Attributes["length"].Value);
+                                }
+                                catch (Exception) { }
+
+                                try
+                                {
                                     maxfeedrate = Convert.ToDouble(xmlNode.Attributes["maxfeedrate"].Value);
                                 }
                                 catch (Exception) { }
@@ -215,9 +220,9 @@ namespace S3GLib.Machine
 
                                 try
                                 {
-                                    // scale is read only when stepspermm is present but empty. If
-                                    // stepspermm is absent, the exception leaves stepspermm at 1.
-                                    string scaleStr = xmlNode.Attributes["stepspermm"].Value;
+                                    // scale is read when stepspermm is absent or empty. If neither
+                                    // is given, the exception leaves stepspermm at 1.
+                                    string scaleStr = xmlNode.Attributes["stepspermm"] != null ? xmlNode.Attributes["stepspermm"].Value : "";
                                     if (scaleStr == "")
                                         scaleStr = xmlNode.Attributes["scale"].Value;
                                     stepspermm = Convert.ToDouble(scaleStr);
@@ -233,7 +238,8 @@ namespace S3GLib.Machine
                                     timeout = DefaultTimeout;
                                 }
 
-                                string endStopsStr = xmlNode.Attributes["endstops"].Value;
+                                // A missing endstops attribute leaves the axis with Endstops(false, false).
+                                string endStopsStr = xmlNode.Attributes["endstops"] != null ? xmlNode.Attributes["endstops"].Value : "";
                                 if (endStopsStr != "")
                                 {
                                     try
@@ -315,12 +321,12 @@ namespace S3GLib.Machine
                             string idStr = xmlNode.Attributes["id"].Value;
                             try
                             {
-                                // Lengths are parsed as integers, so "250.5" or a missing length
-                                // leaves this axis at 100 mm.
+                                // Lengths are cut to whole mm, so "250.5" gives 250. A missing
+                                // length leaves this axis at 100 mm.
                                 int length = 100;                       //mm
                                 try
                                 {
-                                    length = Convert.ToInt32(xmlNode.Attributes["length"].Value);
+                                    length = (int)Convert.ToDouble(xmlNode.Attributes["length"].Value);
                                 }
                                 catch (Exception) { }
                                 // Only X, Y and Z feed the build volume. Other ids are ignored.
@@ -486,9 +492,10 @@ namespace S3GLib.Machine
         public List<ToolModel> getTools()
         {
             List<ToolModel> returnValue = new List<ToolModel>();
-            // This assumes the tool indexes are exactly 0..Count-1. Any gap, such as tools 0 and
-            // 2, makes tools[index] throw KeyNotFoundException.
-            for (int index = 0; index < tools.Count; index++)
+            // The tools in the order of their indexes, which may have gaps, such as tools 0 and 2.
+            List<int> indexes = new List<int>(tools.Keys);
+            indexes.Sort();
+            foreach (int index in indexes)
                 returnValue.Add( tools[index]);
             return returnValue;
         }

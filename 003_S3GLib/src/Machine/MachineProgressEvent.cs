@@ -48,7 +48,7 @@ namespace S3GLib.Machine
             // 340".
             sb.Append(string.Format("{0,7} / {1,7}", lines, totalLines));
             sb.Append("     |     ");
-            sb.Append("     |     Elapsed time: " + formatTime(elapsed));
+            sb.Append("Elapsed time: " + formatTime(elapsed));
             sb.Append("     |     Time remaining: " + formatTime(estimated - elapsed));
             return sb.ToString();
         }
