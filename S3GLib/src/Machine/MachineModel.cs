@@ -20,15 +20,15 @@ namespace S3GLib.Machine
         protected bool drivesEnabled = true;
         protected int gearRatio = 0;
         private Point5d maximum;
-        private Point5d maximumFeedrateSteps;
+        private Point5d maximumFeedrates;
         private Point5d homingFeedrates;
         private Point5d stepsPerMM;
         protected BuildVolume buildVolume;
-        protected ToolheadsOffset toolheadsOfffsets;
+        protected ToolheadsOffset toolheadsOffsets;
         private MachineType machineType;
         protected Dictionary<int, ToolModel> tools = new Dictionary<int, ToolModel>();
         /// <summary>
-        /// LoadDefaut sets this to the default tool and selectTool changes it; loadXML leaves it as
+        /// LoadDefault sets this to the default tool and selectTool changes it; loadXML leaves it as
         /// it was.
         /// </summary>
         protected int mCurrentTool = 0;
@@ -39,21 +39,21 @@ namespace S3GLib.Machine
 
         /// <summary>
         /// Defaults are loaded here so the model is usable even if loadXML is never called. The
-        /// Point5d fields must exist before LoadDefaut writes into them.
+        /// Point5d fields must exist before LoadDefault writes into them.
         /// </summary>
         public MachineModel()
         {
             //just set defaults
             buildVolume = new BuildVolume(100, 100, 100);
-            toolheadsOfffsets = new ToolheadsOffset(0, 0, 0);
+            toolheadsOffsets = new ToolheadsOffset(0, 0, 0);
             maximum =  new Point5d();
-            maximumFeedrateSteps = new Point5d();
+            maximumFeedrates = new Point5d();
             homingFeedrates = new Point5d();
             timeOut = new Point5d();
             // Every axis starts at 1 step/mm, so an axis that no source sets converts one-to-one.
             stepsPerMM = new Point5d(1, 1, 1, 1, 1);   
              
-            LoadDefaut();
+            LoadDefault();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace S3GLib.Machine
         }
 
         // Set the default machine settings
-        private void LoadDefaut()
+        private void LoadDefault()
         {
             Base.logger.log("Load defautl MachineModel");
             machineType = MachineType.Daldanix;
@@ -81,7 +81,7 @@ namespace S3GLib.Machine
             AxisId axeId = AxisId.X;
             axes.Add(axeId);
             maximum.setAxis(axeId, 250);                     // mm
-            maximumFeedrateSteps.setAxis(axeId, 18000);      // mm/min
+            maximumFeedrates.setAxis(axeId, 18000);          // mm/min
             homingFeedrates.setAxis(axeId, 2500);            // mm/min
             stepsPerMM.setAxis(axeId, 94.139704);            // steps/mm
             timeOut.setAxis(axeId, 20);                      // s
@@ -90,7 +90,7 @@ namespace S3GLib.Machine
             axeId = AxisId.Y;
             axes.Add(axeId);
             maximum.setAxis(axeId, 250);                     // mm
-            maximumFeedrateSteps.setAxis(axeId, 18000);      // mm/min
+            maximumFeedrates.setAxis(axeId, 18000);          // mm/min
             homingFeedrates.setAxis(axeId, 2500);            // mm/min
             stepsPerMM.setAxis(axeId, 94.139704);            // steps/mm
             timeOut.setAxis(axeId, 20);                      // s
@@ -99,7 +99,7 @@ namespace S3GLib.Machine
             axeId = AxisId.Z;
             axes.Add(axeId);
             maximum.setAxis(axeId, 200);                     // mm
-            maximumFeedrateSteps.setAxis(axeId, 1170);       // mm/min
+            maximumFeedrates.setAxis(axeId, 1170);           // mm/min
             homingFeedrates.setAxis(axeId, 1100);            // mm/min
             stepsPerMM.setAxis(axeId, 400);                  // steps/mm
             timeOut.setAxis(axeId, 20);                      // s
@@ -256,7 +256,7 @@ namespace S3GLib.Machine
                                 }
 
                                 maximum.setAxis(axeId, length);
-                                maximumFeedrateSteps.setAxis(axeId, maxfeedrate);
+                                maximumFeedrates.setAxis(axeId, maxfeedrate);
                                 homingFeedrates.setAxis(axeId, homingfeedrate);
                                 stepsPerMM.setAxis(axeId, stepspermm);
                                 timeOut.setAxis(axeId, timeout);
@@ -400,7 +400,7 @@ namespace S3GLib.Machine
 
         public ToolheadsOffset getToolheadsOffsets()
         {
-            return toolheadsOfffsets;
+            return toolheadsOffsets;
         }
 
         /// <summary>
@@ -502,7 +502,7 @@ namespace S3GLib.Machine
      
         public Point5d getMaximumFeedrates()
         {
-            return maximumFeedrateSteps;
+            return maximumFeedrates;
         }
 
         public Point5d getHomingFeedrates()
