@@ -82,17 +82,16 @@ namespace S3GLib.Drivers
 
         void queuePoint(Point5d p, double specifiedFeedrate);
 
-        Point3d getOffset(int i);
+        Point3d getOffset(int offsetId);
 
         /// <summary>
-        /// i selects an offset slot and j is the offset value; SetAxisOffset picks the axis
-        /// overload.
+        /// offsetId selects an offset slot; SetAxisOffset picks the axis overload.
         /// </summary>
-        void setOffsetX(int i, double j);
+        void setOffsetX(int offsetId, double offset);
 
-        void setOffsetY(int i, double j);
+        void setOffsetY(int offsetId, double offset);
 
-        void setOffsetZ(int i, double j);
+        void setOffsetZ(int offsetId, double offset);
 
         Point5d getPosition();
 

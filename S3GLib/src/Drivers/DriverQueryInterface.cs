@@ -10,7 +10,7 @@ namespace S3GLib.Drivers
      */
     public interface DriverQueryInterface
     {
-        Point3d getOffset(int i);
+        Point3d getOffset(int offsetId);
 
         Point5d getMaximumFeedrates();
 
@@ -34,7 +34,7 @@ namespace S3GLib.Drivers
 
         double getPlatformTemperatureSetting();
 
-        Point5d getCurrentPosition(bool b);
+        Point5d getCurrentPosition(bool update);
 
         bool isPassthroughDriver();
 
@@ -42,7 +42,7 @@ namespace S3GLib.Drivers
 
         System.Version getPreferredVersion();
 
-        string getConfigValue(string value, string baseline);
+        string getConfigValue(string name, string baseline);
 
         MachineModel getMachine();
     }

@@ -6,7 +6,7 @@ namespace S3GLib.Drivers
     /// </summary>
     internal interface InteractiveDisplay
     {
-        void displayMessage(double seconds, string message, bool ButtonWait);
+        void displayMessage(double seconds, string message, bool buttonWait);
 
         void userPause(double seconds, bool resetOnTimeout, int buttonMask);
 
@@ -17,7 +17,7 @@ namespace S3GLib.Drivers
         /// <summary>
         /// The name is passed by ref, so the implementation may replace the caller's string.
         /// </summary>
-        void sendBuildStartNotification(ref string str, int i);
+        void sendBuildStartNotification(ref string printName, int i);
 
         void sendBuildEndNotification(int endCode);
     }

@@ -144,10 +144,10 @@ namespace S3GLib.Drivers
             if (specifiedFeedrate != 0) feedrate = specifiedFeedrate;
         }
 
-        public Point3d getOffset(int i) { return offsets[i]; }
-        public void setOffsetX(int i, double j) { offsets[i].x = j; }
-        public void setOffsetY(int i, double j) { offsets[i].y = j; }
-        public void setOffsetZ(int i, double j) { offsets[i].z = j; }
+        public Point3d getOffset(int offsetId) { return offsets[offsetId]; }
+        public void setOffsetX(int offsetId, double offset) { offsets[offsetId].x = offset; }
+        public void setOffsetY(int offsetId, double offset) { offsets[offsetId].y = offset; }
+        public void setOffsetZ(int offsetId, double offset) { offsets[offsetId].z = offset; }
 
         public void requestToolChange(int toolIndex, int timeout) { machine.selectTool(toolIndex); }
         public void selectTool(int toolIndex) { machine.selectTool(toolIndex); }
@@ -327,9 +327,9 @@ namespace S3GLib.Drivers
             Base.logger.info("Building file " + fileName);
         }
 
-        public void displayMessage(double seconds, string message, bool ButtonWait)
+        public void displayMessage(double seconds, string message, bool buttonWait)
         {
-            Base.logger.info("Display: " + message + (ButtonWait ? " (waits for a button)" : "") + (seconds > 0 ? " for " + seconds + " s" : ""));
+            Base.logger.info("Display: " + message + (buttonWait ? " (waits for a button)" : "") + (seconds > 0 ? " for " + seconds + " s" : ""));
         }
 
         public void userPause(double seconds, bool resetOnTimeout, int buttonMask)
@@ -347,10 +347,10 @@ namespace S3GLib.Drivers
             Base.logger.info("Display: build " + percentDone + "% done");
         }
 
-        public void sendBuildStartNotification(ref string str, int i)
+        public void sendBuildStartNotification(ref string printName, int i)
         {
-            buildName = str;
-            Base.logger.info("Display: build " + str + " started");
+            buildName = printName;
+            Base.logger.info("Display: build " + printName + " started");
         }
 
         public void sendBuildEndNotification(int endCode)

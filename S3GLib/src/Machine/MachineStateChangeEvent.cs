@@ -11,9 +11,9 @@ namespace S3GLib.Machine
         private MachineState current; // old state is ignored
         private String message;
 
-        public MachineStateChangeEvent(MachineInterface machine2, MachineState current) 
+        public MachineStateChangeEvent(MachineInterface source, MachineState current) 
         {
-	        this.source = machine2;
+	        this.source = source;
 	        this.current = current;
             // Message is null with this constructor, so handlers must allow a null message.
             this.message = null;
