@@ -93,7 +93,7 @@ namespace S3GLib.GCode
             for (int s = 1; s <= steps; s++)
             {
                 int step = clockwise ? steps - s : s;
-                double angle = angleA + sweep * ((double)step / (double)steps);
+                double angle = angleA + sweep * ((double)step / steps);
                 newPoint.setX(center.x() + radius * Math.Cos(angle));
                 newPoint.setY(center.y() + radius * Math.Sin(angle));
                 // Z is interpolated by s, not by step, so it rises evenly from start to end in
@@ -687,7 +687,7 @@ namespace S3GLib.GCode
                         currentPoint.absolute();
 
                         double currentLength = currentPoint.length();
-                        double doubleComparison = Double.MaxValue;
+                        double minFeedrate = Double.MaxValue;
                         Point5d maxFeedrates = driver.getMaximumFeedrates();
                         for (int j = 0; j < 3; j++) {	// only compare first three axes' feedrates
                             double c = currentPoint.get(j);
@@ -702,18 +702,18 @@ namespace S3GLib.GCode
                           // 4 in Y (length 5) with a 100 limit on each gives 166.7 and 125, so 125
                           // is used.
                           double tempFeedrate = maxFeedrates.get(j) * currentLength / (c);
-                          if (tempFeedrate < doubleComparison)
+                          if (tempFeedrate < minFeedrate)
                           {
-                              doubleComparison = tempFeedrate;
+                              minFeedrate = tempFeedrate;
                           }
                         }
                         // A move with no X, Y or Z change falls back to the X maximum feedrate.
-                        if (doubleComparison == Double.MaxValue)
+                        if (minFeedrate == Double.MaxValue)
                         {
-                            doubleComparison = maxFeedrates.get(0);
+                            minFeedrate = maxFeedrates.x();
                         }
 
-                        commands.Enqueue(new SetFeedrate(doubleComparison));
+                        commands.Enqueue(new SetFeedrate(minFeedrate));
                     }
                     commands.Enqueue(new QueuePoint(p, 0));
                     break;
@@ -838,7 +838,7 @@ namespace S3GLib.GCode
                 case "G58":
                 case "G59":
                     // set offset to specified system.
-                    currentOffset = driver.getOffset( (int) (code[2] - '3') );
+                    currentOffset = driver.getOffset(code[2] - '3');
                     break;
 
                 #endregion
