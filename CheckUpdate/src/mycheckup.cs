@@ -18,8 +18,7 @@ namespace CheckUpdate
         {
             if (toEncode == null) return null;
             byte[] toEncodeAsBytes = System.Text.ASCIIEncoding.ASCII.GetBytes(toEncode);
-            String returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(toEncodeAsBytes);
         }
 
         //base64_decode
@@ -27,9 +26,7 @@ namespace CheckUpdate
         {
             if (encodedData == null) return null;
             byte[] encodedDataAsBytes = System.Convert.FromBase64String(encodedData);
-            String returnValue =
-                System.Text.ASCIIEncoding.ASCII.GetString(encodedDataAsBytes);
-            return returnValue;
+            return System.Text.ASCIIEncoding.ASCII.GetString(encodedDataAsBytes);
         }
 
         public String MyReplace(String txt)
@@ -170,8 +167,7 @@ namespace CheckUpdate
             string temp = System.Environment.GetEnvironmentVariable("TEMP");
             if (temp != null)
             {
-                DirectoryInfo d = new DirectoryInfo(temp);
-                tempPath = d.FullName + "\\";
+                tempPath = new DirectoryInfo(temp).FullName + "\\";
             }
             else
             {
@@ -216,10 +212,10 @@ namespace CheckUpdate
             else
             {
                 //网络连接
-                string urlAndData = myencode.base64_encode(oldversion + "|" + cmac + "|" + EXEname + "|" + mainName);
+                string postData = myencode.base64_encode(oldversion + "|" + cmac + "|" + EXEname + "|" + mainName);
 
                 //网络结果
-                string result = PostTo("update=" + Uri.EscapeDataString(urlAndData), url);
+                string result = PostTo("update=" + Uri.EscapeDataString(postData), url);
 
                 try
                 {
@@ -234,15 +230,14 @@ namespace CheckUpdate
                 if (result == null) myckend = ckend.no;
                 else if (result.Contains("|")) //没连上返回null或空值
                 {
-                    string retChar = result;
-                    string[] retChar1 = retChar.Split('|');
-                    if (retChar1[0] == "true")
+                    string[] answer = result.Split('|');
+                    if (answer[0] == "true")
                     {
-                        downurl = retChar1[1];
+                        downurl = answer[1];
                         myckend = ckend.yes;
                     }
                     //结束番号
-                    else if (retChar1[0] == "GoodBye") myckend = ckend.end;
+                    else if (answer[0] == "GoodBye") myckend = ckend.end;
                     else myckend = ckend.no;
                 }
                 else myckend = ckend.no;
