@@ -252,26 +252,26 @@ namespace S3GLib.Machine
                 // named "Extruder" with motor and heater, the result is "Tool Axis <axis> is
                 // Extruder, with motor, heater, " followed by CRLF. The trailing comma stays
                 // unless a heated platform is present.
-                string fullStm = "Tool Axis " + motorStepperAxis.ToString() + " is ";
-                fullStm = fullStm + name + ", with ";
+                string toolInfo = "Tool Axis " + motorStepperAxis.ToString() + " is ";
+                toolInfo = toolInfo + name + ", with ";
                 if (_hasMotor)
                 {
-                    fullStm += "motor, ";
+                    toolInfo += "motor, ";
                 }
                 if (hasFan)
                 {
-                    fullStm += "fan, ";
+                    toolInfo += "fan, ";
                 }
                 if (hasHeater)
                 {
-                    fullStm += "heater, ";
+                    toolInfo += "heater, ";
                 }
                 if (hasHeatedPlatform)
                 {
-                    fullStm += "hasHeatedPlatform.";
+                    toolInfo += "hasHeatedPlatform.";
                 }
-                fullStm += "\r\n";
-                mToolInfo = fullStm;
+                toolInfo += "\r\n";
+                mToolInfo = toolInfo;
             }
             catch (Exception e)
             {
