@@ -17,7 +17,7 @@ namespace Belraren.Cloud
     }
 
     /// <summary>
-    /// The member name Disconected is used as spelled, so renaming it changes the enum name.
+    /// Disconected keeps its spelling, since callers use the member by that name.
     /// </summary>
     public enum LanConnectionState
     {
